@@ -145,7 +145,7 @@ namespace ValsaZo.MiviTra
             // Only the extension of the first selected item is used, so the temp file gets the
             // same type as that file; with no selection the default "tmp" extension applies.
             if(_applicationObject.SelectedItems.Count > 0)
-                filename = FileTools.GetFileExt(_applicationObject.SelectedItems.Item(1).ProjectItem[1]);
+                filename = FileTools.GetFileExt(_applicationObject.SelectedItems.Item(1).ProjectItem.FileNames[1]);
 
             string temp_file = FileTools.MakeTempFile(filename);
             // The writer is closed before the tool starts, so the text is fully flushed to disk
@@ -167,10 +167,10 @@ namespace ValsaZo.MiviTra
             // Only the first two selected items are passed, each in quotes to survive spaces in
             // paths; further items are ignored.
             if(_applicationObject.SelectedItems.Count > 0)
-                args = "\"" + _applicationObject.SelectedItems.Item(1).ProjectItem[1] + "\"";
+                args = "\"" + _applicationObject.SelectedItems.Item(1).ProjectItem.FileNames[1] + "\"";
 
             if(_applicationObject.SelectedItems.Count > 1)
-                args += " \"" + _applicationObject.SelectedItems.Item(2).ProjectItem[1] + "\"";
+                args += " \"" + _applicationObject.SelectedItems.Item(2).ProjectItem.FileNames[1] + "\"";
 
             RunDiff(args);
         }
