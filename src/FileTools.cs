@@ -152,12 +152,14 @@ namespace ValsaZo.MiviTra
 
                 if(WaitUntilExit)
                 {
-                    // Reads both streams to the end before waiting for exit. Reading standard
-                    // output fully first can block if the program fills the error stream.
+                    // Reads both streams to the end before waiting for exit, the error stream on
+                    // another task, so a program that fills either one cannot block.
+                    System.Threading.Tasks.Task<string> error = prog.StandardError.ReadToEndAsync();
                     StdOut = prog.StandardOutput.ReadToEnd();
-                    StdError = prog.StandardError.ReadToEnd();
+                    StdError = error.Result;
                     prog.WaitForExit();
                     int_result = prog.ExitCode;
+                    prog.Close();
                 }
             }
             catch(Exception ex)

@@ -143,8 +143,9 @@ namespace ValsaZo.MiviTra
 
             string filename = null;
             // Only the extension of the first selected item is used, so the temp file gets the
-            // same type as that file; with no selection the default "tmp" extension applies.
-            if(_applicationObject.SelectedItems.Count > 0)
+            // same type as that file; with no selection, or a project node that has no file, the
+            // default "tmp" extension applies.
+            if(_applicationObject.SelectedItems.Count > 0 && _applicationObject.SelectedItems.Item(1).ProjectItem != null)
                 filename = FileTools.GetFileExt(_applicationObject.SelectedItems.Item(1).ProjectItem.FileNames[1]);
 
             string temp_file = FileTools.MakeTempFile(filename);
@@ -165,11 +166,11 @@ namespace ValsaZo.MiviTra
         {
             string args = string.Empty;
             // Only the first two selected items are passed, each in quotes to survive spaces in
-            // paths; further items are ignored.
-            if(_applicationObject.SelectedItems.Count > 0)
+            // paths; further items, and project nodes, which have no file, are ignored.
+            if(_applicationObject.SelectedItems.Count > 0 && _applicationObject.SelectedItems.Item(1).ProjectItem != null)
                 args = "\"" + _applicationObject.SelectedItems.Item(1).ProjectItem.FileNames[1] + "\"";
 
-            if(_applicationObject.SelectedItems.Count > 1)
+            if(_applicationObject.SelectedItems.Count > 1 && _applicationObject.SelectedItems.Item(2).ProjectItem != null)
                 args += " \"" + _applicationObject.SelectedItems.Item(2).ProjectItem.FileNames[1] + "\"";
 
             RunDiff(args);

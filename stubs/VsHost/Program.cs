@@ -1,6 +1,6 @@
 // Stand-in for Visual Studio: creates MiviTraPackage, sites it with a DTE stand-in as the SDTE
 // service, and runs the menu item whose ButtonText in Menus.vsct is given on the command line.
-// Usage: VsHost.exe "<button text>" [--select FILE]... [--text TEXT]
+// Usage: VsHost.exe "<button text>" [--select FILE | --project NAME]... [--text TEXT]
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Design;
@@ -29,6 +29,12 @@ namespace VsHost
             {
                 if(args[i] == "--select")
                     selected.Add(args[++i]);
+                else if(args[i] == "--project")
+                {
+                    // A project node is a selected item with no project item, so without a file.
+                    i++;
+                    selected.Add(null);
+                }
                 else if(args[i] == "--text")
                     text = args[++i];
             }
@@ -58,14 +64,17 @@ namespace VsHost
             return new CommandID(new Guid((string)guid.Attribute("value")), Convert.ToInt32((string)id.Attribute("value"), 16));
         }
 
-        // The selection in Solution Explorer is the selected files, in order; the active document
-        // is a text document whose selected text is the given text, and there is none without it.
+        // The selection in Solution Explorer is the selected files and project nodes, in order; the
+        // active document is a text document whose selected text is the given text, and there is
+        // none without it.
         private static DTE2 MakeDte(List<string> selected, string text)
         {
             return StandIn.Make<DTE2>(dte => dte.MethodName == "get_SelectedItems"
                 ? (object)StandIn.Make<SelectedItems>(items => items.MethodName == "get_Count"
                     ? (object)selected.Count
-                    : StandIn.Make<SelectedItem>(item => StandIn.Make<ProjectItem>(fileNames => selected[(int)items.InArgs[0] - 1])))
+                    : StandIn.Make<SelectedItem>(item => selected[(int)items.InArgs[0] - 1] == null
+                        ? null
+                        : StandIn.Make<ProjectItem>(fileNames => selected[(int)items.InArgs[0] - 1])))
                 : text == null
                     ? null
                     : StandIn.Make<Document>(document => StandIn.Make<TextDocument>(textDocument => StandIn.Make<TextSelection>(selection => text))));

@@ -55,6 +55,12 @@ namespace ValsaZo.MiviTra.Tests
             Assert.Equal("out\n", output);
             Assert.Equal("err\n", error);
 
+            // More error output than a pipe holds, while standard output is still open.
+            string bigError = null;
+            System.Threading.Tasks.Task run = System.Threading.Tasks.Task.Run(() => FileTools.RunProgram("/bin/sh", "-c \"head -c 200000 /dev/zero >&2\"", true, out output, out bigError));
+            Assert.True(run.Wait(30000));
+            Assert.Equal(200000, bigError.Length);
+
             Assert.Equal(-1, FileTools.RunProgram("/bin/sh", "-c true", false));
         }
 

@@ -53,6 +53,12 @@ namespace ValsaZo.MiviTra.Tests
             Assert.Equal("difftool \"/src/a b.cs\" \"/src/c.cs\"", Run("Diff Selected Items", "--select", "/src/a b.cs", "--select", "/src/c.cs", "--select", "/src/d.cs"));
         }
 
+        [Fact]
+        public void ASelectedProjectNodeHasNoFileToPass()
+        {
+            Assert.Equal("difftool \"/src/c.cs\"", Run("Diff Selected Items", "--project", "MiviTra", "--select", "/src/c.cs"));
+        }
+
         [Theory]
         [InlineData("Diff Selection in Code Editor", "/src/a.cs", ".cs")]
         [InlineData("Diff Selection in Xaml Editor", "/src/Main.xaml", ".xaml")]
@@ -64,6 +70,12 @@ namespace ValsaZo.MiviTra.Tests
             string tempFile = line.Substring(prefix.Length).TrimEnd('"');
             Assert.EndsWith(extension, tempFile);
             Assert.Equal("int x = 1;", File.ReadAllText(tempFile));
+        }
+
+        [Fact]
+        public void EditorSelectionWithAProjectNodeSelectedGetsTheDefaultExtension()
+        {
+            Assert.EndsWith(".tmp\"", Run("Diff Selection in Code Editor", "--project", "MiviTra", "--text", "int x = 1;"));
         }
 
         [Fact]
