@@ -141,14 +141,14 @@ namespace ValsaZo.MiviTra
                 return;
             }
 
-            string filename = null;
+            string extension = null;
             // Only the extension of the first selected item is used, so the temp file gets the
             // same type as that file; with no selection, or a project node that has no file, the
             // default "tmp" extension applies.
             if(_applicationObject.SelectedItems.Count > 0 && _applicationObject.SelectedItems.Item(1).ProjectItem != null)
-                filename = FileTools.GetFileExt(_applicationObject.SelectedItems.Item(1).ProjectItem.FileNames[1]);
+                extension = FileTools.GetFileExt(_applicationObject.SelectedItems.Item(1).ProjectItem.FileNames[1]);
 
-            string temp_file = FileTools.MakeTempFile(filename);
+            string temp_file = FileTools.MakeTempFile(extension);
             // The writer is closed before the tool starts, so the text is fully flushed to disk
             // when it is read.
             using(System.IO.StreamWriter w = new System.IO.StreamWriter(temp_file))
