@@ -179,10 +179,10 @@ namespace ValsaZo.MiviTra
         // Executes TORTALIXDiff.exe
         private void RunDiff(string CmdLine = "")
         {
-            string ajcdiff = TORTALIXDiffInstalled();
+            string diff_program = TORTALIXDiffInstalled();
 
             // A missing registry value means the tool is taken as not installed.
-            if(ajcdiff == null)
+            if(diff_program == null)
             {
                 if(System.Windows.Forms.MessageBox.Show("TORTALIX Diff does not appear to be installed.  Do you want do download it now?", "Error", System.Windows.Forms.MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes)
                 {
@@ -194,7 +194,7 @@ namespace ValsaZo.MiviTra
 
             // Does not wait for the tool to exit, so the editor stays responsive while the
             // comparison runs.
-            FileTools.RunProgram(ajcdiff, CmdLine);
+            FileTools.RunProgram(diff_program, CmdLine);
         }
 
         // Gets the full path of TORTALIXDiff.exe by looking in the registry key
@@ -203,8 +203,7 @@ namespace ValsaZo.MiviTra
         {
             // Returns null when the key or value is missing, and the cast throws if the value is
             // not a string.
-            string ajcdiff = (string)Registry.GetValue(TORTALIXDiffRegistryKey, TORTALIXDiffRegistryName, null);
-            return ajcdiff;
+            return (string)Registry.GetValue(TORTALIXDiffRegistryKey, TORTALIXDiffRegistryName, null);
         }
 
     }
